@@ -1,0 +1,12 @@
+namespace Ayane
+{
+  /// <summary>
+  /// Compared by reference, so each instance is a distinct variable.
+  /// </summary>
+  sealed class Var
+  {
+    public Var()
+    {
+    }
+  }
+}
