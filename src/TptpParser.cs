@@ -364,7 +364,11 @@ namespace Ayane
               Read();
               if (c == '*')
               {
-                Read();
+                do
+                {
+                  Read();
+                } while (c == '*');
+
                 if (c == '/')
                   break;
               }

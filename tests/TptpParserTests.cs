@@ -1,0 +1,13 @@
+using Xunit;
+
+namespace Ayane
+{
+  public sealed class TptpParserTests
+  {
+    [Fact]
+    public void BlockCommentEndsAfterAnyRunOfStars()
+    {
+      Assert.Single(Problems.Parse("/* a **/ /*/ b */ cnf(a, axiom, p)."));
+    }
+  }
+}
