@@ -75,7 +75,8 @@ namespace Ayane
           return Clauses(a[1]).Concat(Clauses(a[2]));
 
         case Op.or:
-          return from b in Clauses(a[1]) from c in Clauses(a[2]) select Logic.Or(b, c);
+          var cs = Clauses(a[2]).ToList();
+          return from b in Clauses(a[1]) from c in cs select Logic.Or(b, c);
       }
 
       return new[] { x };
