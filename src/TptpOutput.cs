@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.IO.Pipes;
 using SGL = System.Collections.Generic;
 
 namespace Ayane
