@@ -31,7 +31,7 @@ namespace Ayane
     /// The symbol table is shared with included files, so the same name maps to the same Function
     /// everywhere.
     /// </summary>
-    SGL::Dictionary<string, object> symbols;
+    SGL.Dictionary<string, object> symbols;
 
     StringBuilder sb;
     TextReader reader;
@@ -47,9 +47,9 @@ namespace Ayane
     /// <summary>
     /// Variables are keyed by name for the whole file, not per formula.
     /// </summary>
-    private SGL::Dictionary<string, object> vars = new SGL.Dictionary<string, object>();
+    private SGL.Dictionary<string, object> vars = new SGL.Dictionary<string, object>();
 
-    public TptpParser(string path, SGL::Dictionary<string, object> symbols)
+    public TptpParser(string path, SGL.Dictionary<string, object> symbols)
     {
       this.path = path;
       this.symbols = symbols;
